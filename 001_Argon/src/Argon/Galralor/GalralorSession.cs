@@ -1,0 +1,19 @@
+using System.Runtime.CompilerServices;
+
+namespace Argon.Galralor;
+
+public static class GalralorSession
+{
+    /// <summary>
+    /// Backing field for the session; null until a bootstrapper is assigned.
+    /// </summary>
+    private static GalralorBootstrapper? _current;
+
+    /// <summary>
+    /// Setter only; GalralorSettings reads the session paths through this property.
+    /// </summary>
+    public static GalralorBootstrapper? Current {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        set { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FendaLor.Content;
+
+/// <summary>
+/// Holds no members.
+/// </summary>
+public static class  MirrorResolver
+{
+}
