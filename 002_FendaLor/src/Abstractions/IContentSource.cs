@@ -19,3 +19,8 @@ public interface IContentSource
         IProgress<ContentProgress>? progress = null,
         CancellationToken           ct = default);
 }
+
+/// <summary>
+/// One progress report of a content read; TotalBytes is null when the size is unknown.
+/// </summary>
+public sealed record ContentProgress(long BytesReceived, long? TotalBytes, string? Item = null);

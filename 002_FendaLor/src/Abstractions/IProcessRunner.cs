@@ -10,3 +10,8 @@ public interface IProcessRunner
     /// </summary>
     int  Start(ProcessStartSpec spec);
 }
+
+/// <summary>
+/// What to start: the program, its arguments and an optional working directory.
+/// </summary>
+public sealed record ProcessStartSpec(string FileName, IReadOnlyList<string> Args, string? WorkingDir = null);

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using FendaLor.Abstractions;
 using FendaLor.Fs;
-using FendaLor.Hashing;
 using FendaLor.Locking;
 using FendaLor.Manifests;
 using FendaLor.Process;
@@ -115,8 +114,8 @@ public sealed class SelfUpdater
 
         // The staged file must already exist beside the current executable; this method only
         // renames and never downloads.
-        string staged = _paths.Bootstrapper + ".bootstrap.new";
-        string old = _paths.Bootstrapper + ".bootstrap.old";
+        string staged = _paths.BootstrapperExe + ".bootstrap.new";
+        string old = _paths.BootstrapperExe + ".bootstrap.old";
 
         _log.Information("Staging bootstrapper swap: {Staged}", staged);
 
@@ -125,16 +124,16 @@ public sealed class SelfUpdater
         if (File.Exists(old)) AtomicFile.Delete(old);                 // may linger from this run
         // Windows allows renaming a running exe but not overwriting it; this frees the expected
         // name for the new copy.
-        AtomicFile.Move(_paths.Bootstrapper, old);                    // rename running exe → old
+        AtomicFile.Move(_paths.BootstrapperExe, old);                    // rename running exe → old
         try
         {
-            AtomicFile.Move(staged, _paths.Bootstrapper);             // rename new → expected name
+            AtomicFile.Move(staged, _paths.BootstrapperExe);             // rename new → expected name
             _log.Information("Bootstrapper swap complete; new binary in place");
         }
         catch
         {
             // Roll back: restore the running exe so the next launch still works.
-            try { AtomicFile.Move(old, _paths.Bootstrapper); } catch { }
+            try { AtomicFile.Move(old, _paths.BootstrapperExe); } catch { }
             // Rethrown after the restore attempt so the caller still sees the original failure
             // even if the rollback also failed.
             throw;

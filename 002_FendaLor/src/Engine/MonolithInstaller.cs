@@ -41,6 +41,58 @@ public sealed class MonolithInstaller
     }
 
     /// <summary>
+    /// Installs the release's macOS app under the install lock into
+    /// <c>versions/&lt;version&gt;</c> and records it in the install state. A download that fails
+    /// its size or hash check promotes nothing and leaves the state as it was.
+    /// </summary>
+    public async Task<LocalInstallState> InstallAsync(ReleaseManifest release,
+        IProgress<UpdateProgress>? progress = null, CancellationToken ct = default)
+    {
+        MonolithRef app = release.MacApp
+            ?? throw new InvalidDataException($"Release {release.ReleaseId} has no macApp archive.");
+        _paths.EnsureControlDirs();
+        using var installLock = InstallLock.Acquire(_paths.LockFile, InstallLock.DefaultTimeout, ct);
+
+        string txnId = Guid.NewGuid().ToString("N");
+        string archive = Path.Combine(_paths.ControlDir, "updates", txnId + ".zip");
+        string staging = Path.Combine(_paths.ControlDir, "staged", txnId);
+        string versionDir = Path.Combine(_paths.Root, "versions", app.Version);
+        try
+        {
+            _log.Information("Downloading {Bundle} {Version} of release {Release}", app.BundleName, app.Version, release.ReleaseId);
+            await _content.DownloadToFileAsync(app.Artifact.Key, archive, app.Artifact.Hash,
+                progress is null ? null : new DownloadProgressAdapter(progress, app.Artifact.Size), ct).ConfigureAwait(false);
+            if (new FileInfo(archive).Length != app.Artifact.Size)
+                throw new InvalidDataException($"Archive size {new FileInfo(archive).Length} differs from the manifest's {app.Artifact.Size}.");
+
+            progress?.Report(new UpdateProgress(UpdateProgress.Install, app.BundleName));
+            await _extractor.ExtractAsync(archive, staging, ct).ConfigureAwait(false);
+            Directory.CreateDirectory(Path.GetDirectoryName(versionDir)!);
+            AtomicFile.MoveDirectory(staging, versionDir);
+            _log.Information("Promoted {Version} into {Dir}", app.Version, versionDir);
+
+            LocalInstallState state = _state.Load();
+            state.Channel = release.Channel;
+            state.ReleaseSeq = release.ReleaseSeq;
+            state.ReleaseId = release.ReleaseId;
+            state.Packages[MacAppPackage] = new InstalledPackage(MacAppPackage, app.Version, app.Artifact.Hash);
+            _state.Save(state);
+            progress?.Report(new UpdateProgress(UpdateProgress.Done, app.BundleName));
+            return state;
+        }
+        catch (Exception ex)
+        {
+            _log.Error(ex, "Install of release {Release} failed", release.ReleaseId);
+            throw;
+        }
+        finally
+        {
+            AtomicFile.Delete(archive);
+            AtomicFile.DeleteDirectory(staging);
+        }
+    }
+
+    /// <summary>
     /// When a host sends no length, the fallback total still gives a fraction, e.g. 50 MB received
     /// against a 200 MB fallback reports 0.25.
     /// </summary>

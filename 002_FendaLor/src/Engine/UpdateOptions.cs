@@ -1,7 +1,6 @@
 using FendaLor.Abstractions;
 using FendaLor.Diff;
 using FendaLor.Fs;
-using FendaLor.Hashing;
 using FendaLor.Locking;
 using FendaLor.Manifests;
 using FendaLor.Transaction;
@@ -23,6 +22,13 @@ public sealed record UpdateResult(
     UpdatePlan Plan,
     int FileOperations);
 
+/// <summary>
+/// The release an update moves to and what it does with each package.
+/// </summary>
+public sealed record UpdatePlan(
+    ReleaseManifest Target,
+    IReadOnlyDictionary<string, PackageAction> Actions);
+
 public sealed record UpdateProgress(
     string Phase,
     string? Item = null,
@@ -37,4 +43,9 @@ public sealed record UpdateProgress(
     public const string Download = "download";
     public const string Install = "install";
     public const string Done = "done";
+
+    /// <summary>
+    /// Display text of this report: "Percent: N" while a fraction is known, else the phase name.
+    /// </summary>
+    public string Progress => Fraction is { } f ? $"Percent: {Math.Round(f * 100):0}" : Phase;
 }

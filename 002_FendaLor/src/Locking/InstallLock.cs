@@ -7,7 +7,7 @@ namespace FendaLor.Locking;
 /// An exclusive filesystem lock for install/upgrade operations.
 /// The lock is held while the underlying file stream is open.
 /// </summary>
-public sealed class InstallLock : IDisposable
+public sealed partial class InstallLock : IDisposable
 {
     /// <summary>
     /// The lock lasts exactly as long as this stream stays open; disposing it releases the install.

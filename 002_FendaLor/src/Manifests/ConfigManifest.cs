@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace FendaLor.Manifests;
@@ -12,7 +13,14 @@ public sealed record InstallerRuntimeConfig(
     [property: JsonPropertyName("bootstrapperFileName")] string BootstrapperFileName,
     [property: JsonPropertyName("defaultChannel")] string DefaultChannel,
     [property: JsonPropertyName("scheme")] string Scheme
-);
+)
+{
+    /// <summary>Reads installer.json beside the running program.</summary>
+    public static InstallerRuntimeConfig Load() =>
+        JsonSerializer.Deserialize(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "installer.json")),
+            GalralorJsonContext.Default.InstallerRuntimeConfig)
+        ?? throw new InvalidDataException("installer.json holds no runtime config.");
+}
 
 /// <summary>
 /// Signature defaults to null, so a manifest without a "signature" field still deserializes.
@@ -24,4 +32,9 @@ public sealed record ConfigManifest(
     [property: JsonPropertyName("publicKeys")] List<PublicKeyEntry> PublicKeys,
     [property: JsonPropertyName("minBootstrapper")] string MinBootstrapper,
     [property: JsonPropertyName("signature")] SignatureEnvelope? Signature = null
-);
+)
+{
+    /// <summary>Publication number; the publisher files each config under it.</summary>
+    [JsonPropertyName("seq")]
+    public long Seq { get; init; }
+}

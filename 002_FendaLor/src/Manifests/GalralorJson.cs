@@ -13,4 +13,8 @@ public static class GalralorJson
         DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
         Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
     };
+
+    public static string ToJson(this ReleaseManifest manifest) => JsonSerializer.Serialize(manifest, Default);
+    public static string ToJson(this BootstrapperManifest manifest) => JsonSerializer.Serialize(manifest, Default);
+    public static string ToJson(this ConfigManifest manifest) => JsonSerializer.Serialize(manifest, Default);
 }

@@ -24,7 +24,7 @@ public sealed class GalralorProjectConfig
     private string _keyId = "";
     private string _publicKey = "";
     private List<MirrorEntry> _mirrors = [];
-    private LaunchSpec _launch = new();
+    private LaunchSpec _launch = new("", []);
     private string _workerUrl = "";
 
     [JsonPropertyName("appName")]

@@ -1,5 +1,5 @@
 using System.Text;
-using Galralor.Crypto;
+using FendaLor.Crypto;
 using FendaLor.Integrity;
 using FendaLor.Manifests;
 using FendaLor.Versioning;
@@ -25,7 +25,7 @@ public sealed class CdnPublisher
     public void PublishRelease(ReleaseManifest signedRelease)
     {
         // D8 pads to eight digits, e.g. seq 42 gives "00000042.json", so names sort in order.
-        WriteText($"v1/releases/{signedRelease.Seq:D8}.json", signedRelease.ToJson());
+        WriteText($"v1/releases/{signedRelease.ReleaseSeq:D8}.json", signedRelease.ToJson());
         WriteText("v1/releases/latest.json", signedRelease.ToJson());
     }
 
@@ -34,7 +34,7 @@ public sealed class CdnPublisher
     public void PublishConfig(ConfigManifest signedConfig)
     {
         WriteText($"v1/config/{signedConfig.Seq:D8}.json", signedConfig.ToJson());
-        WriteText("v1/config/latest.json", signedConfig.ToJson());
+        WriteText(CdnKeys.Config, signedConfig.ToJson());
     }
 
     private void WriteText(string key, string text)

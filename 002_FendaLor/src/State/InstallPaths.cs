@@ -3,7 +3,7 @@ namespace FendaLor.State;
 /// <summary>
 /// Derives every control-file location from the root or from optional overrides.
 /// </summary>
-public sealed class InstallPaths
+public sealed class InstallPaths : ISystemPaths
 {
     private readonly string? _controlDirOverride;
     private readonly string? _bootstrapperPathOverride;
@@ -35,6 +35,9 @@ public sealed class InstallPaths
     public string JournalDir => Path.Combine(ControlDir, "journal");
     public string CacheDir => Path.Combine(ControlDir, "cache");
     public string LockFile => Path.Combine(ControlDir, "install.lock");
+    public string LogPath => Path.Combine(ControlDir, "logs", "galralor.log");
+    /// <summary>The install's state folder is its root.</summary>
+    public string State => Root;
     /// <summary>
     /// A bootstrapper path override is used as-is and ignores the configured file name.
     /// </summary>

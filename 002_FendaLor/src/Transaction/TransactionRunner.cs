@@ -25,7 +25,7 @@ public sealed class TransactionRunner
     {
         switch (op.Kind)
         {
-            case TxnOpKind.AtomicReplace:
+            case TxnOpKind.Replace:
             {
                 EnsureParent(op.TargetPath);
                 // The backup path is required here; rollback needs it to restore the old file.
