@@ -1,3 +1,5 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Sentry.Maui;
 
@@ -12,5 +14,10 @@ namespace Argon
         {
             InitializeComponent();
         }
+
+        protected override Window CreateWindow(IActivationState? activationState) => new(new AppShell());
+
+        public static T GetService<T>() where T : notnull =>
+            IPlatformApplication.Current!.Services.GetRequiredService<T>();
     }
 }

@@ -26,17 +26,31 @@ public partial class ArgonSetupPage : ContentPage
     /// Async void event handler: exceptions not caught inside it will crash the app.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private async void OnInstallTapped(object sender, TappedEventArgs e) { }
+    private async void OnInstallTapped(object sender, TappedEventArgs e)
+    {
+        try
+        {
+            await Navigation.PushAsync(new InitPage());
+        }
+        catch (Exception ex)
+        {
+            ErrorThrow.Throw(ex);
+        }
+    }
 
     /// <summary>
     /// Pointer enter and exit handlers give the install button its hover state.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnInstallPointerEntered(object? sender, PointerEventArgs e) { }
+    private void OnInstallPointerEntered(object? sender, PointerEventArgs e) => InstallButton.StartBreathe();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnInstallPointerExited(object? sender, PointerEventArgs e) { }
+    private void OnInstallPointerExited(object? sender, PointerEventArgs e)
+    {
+        InstallButton.StopLoop("Breathe");
+        InstallButton.Scale = 1.0;
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void TapGestureRecognizer_OnTapped(object? sender, TappedEventArgs e) { }
+    private void TapGestureRecognizer_OnTapped(object? sender, TappedEventArgs e) => AppProg.Exit();
 }

@@ -13,7 +13,7 @@ namespace Argon
         public static async void Throw(Exception e)
         {
             await Task.Delay(100);
-            await Shell.Current.Navigation.PushModalAsync(new ErrorView(e));
+            await Shell.Current.Navigation.PushModalAsync(new ErrorPage(e));
         }
     }
 }

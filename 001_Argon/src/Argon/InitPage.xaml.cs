@@ -36,6 +36,10 @@ public partial class InitPage : ContentPage
             var backgroundData = await StreamReaderExtension.GetByteData(backgroundStream);
             BackgroundImageSource = ImageSource.FromStream(() => new MemoryStream(backgroundData));
         }
+
+        // A failed init has already shown the error page.
+        await Galralor.GalralorBootstrapper.GetInstance().RunInitProcedureAsync();
+        if (Galralor.GalralorSession.Current != null) GoTo();
     }
 
     private void GoTo()

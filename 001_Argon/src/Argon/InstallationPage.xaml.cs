@@ -24,6 +24,20 @@ public partial class InstallationPage : ContentPage
     {
         base.OnAppearing();
         Track.SizeChanged += OnTrackSizeChanged;
+        _ = InstallAsync();
+    }
+
+    private async Task InstallAsync()
+    {
+        try
+        {
+            await Argon.Galralor.GalralorSession.Current!.InstallAsync(new Progress<UpdateProgress>(OnProgress));
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Install failed");
+            ErrorThrow.Throw(e);
+        }
     }
 
     /// <summary>

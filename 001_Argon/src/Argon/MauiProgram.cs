@@ -84,8 +84,8 @@ namespace Argon
             });
             // The error view and its view model are singletons, so one instance is reused.
             builder.Services.AddSingleton<ErrorViewModel>();
-            builder.Services.AddSingleton<ErrorView>();
-            builder.Services.AddSingleton<MainPage>();
+            builder.Services.AddSingleton<ErrorPage>();
+            builder.Services.AddSingleton<ArgonSetupPage>();
 
             return builder.Build();
         }

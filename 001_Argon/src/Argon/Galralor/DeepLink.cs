@@ -17,6 +17,11 @@ public static class DeepLink
     private const string MailboxFileName = "pending-deeplinks.txt";
     private const string AppPidFileName = "app.pid";
 
+    /// <summary>
+    /// One line into the deep-link log beside the install's state.
+    /// </summary>
+    public static void Write(string line) => AppendLine(Path.Combine(GalralorSettings.Root, "deeplink.log"), line);
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static void AppendLine(string file, string line)
     {

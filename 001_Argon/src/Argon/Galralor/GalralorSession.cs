@@ -13,7 +13,8 @@ public static class GalralorSession
     /// Setter only; GalralorSettings reads the session paths through this property.
     /// </summary>
     public static GalralorBootstrapper? Current {
+        get => _current;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        set { }
+        set => _current = value;
     }
 }

@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using FendaLor.Manifests;
+using FendaLor.State;
 
 namespace Argon.Galralor;
 
@@ -25,7 +26,7 @@ public static class GalralorSettings
     /// Uses the active session's paths when one is set, otherwise the default state paths, so Root
     /// can change after a session starts.
     /// </summary>
-    private static ISystemPaths Sys => GalralorSession.Current?.Paths ?? StatePaths.Default;
+    private static ISystemPaths Sys => (ISystemPaths?)GalralorSession.Current?.Paths ?? StatePaths.Default;
 
     /// <summary>
     /// Derived on each read, never cached, so it follows the current session.
@@ -44,5 +45,5 @@ public static class GalralorSettings
     /// An empty or whitespace channel in the config falls back to "stable".
     /// </summary>
     public static string Channel =>
-        string.IsNullOrWhiteSpace(Runtime.ManifestChannel) ? "stable" : Runtime.ManifestChannel;
+        string.IsNullOrWhiteSpace(Runtime.DefaultChannel) ? "stable" : Runtime.DefaultChannel;
 }
