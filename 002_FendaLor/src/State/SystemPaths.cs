@@ -13,6 +13,6 @@ public interface ISystemPaths
 /// </summary>
 public sealed record StatePaths(string State) : ISystemPaths
 {
-    public static StatePaths Default =>
-        new(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Galralor"));
+    public static ISystemPaths Default =>
+        new StatePaths(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Galralor"));
 }

@@ -26,7 +26,7 @@ public static class GalralorSettings
     /// Uses the active session's paths when one is set, otherwise the default state paths, so Root
     /// can change after a session starts.
     /// </summary>
-    private static ISystemPaths Sys => (ISystemPaths?)GalralorSession.Current?.Paths ?? StatePaths.Default;
+    private static ISystemPaths Sys => GalralorSession.Current?.Paths ?? StatePaths.Default;
 
     /// <summary>
     /// Derived on each read, never cached, so it follows the current session.
