@@ -14,5 +14,6 @@ public interface ISystemPaths
 public sealed record StatePaths(string State) : ISystemPaths
 {
     public static ISystemPaths Default =>
-        new StatePaths(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Galralor"));
+        new StatePaths(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+            Environment.SpecialFolderOption.Create), "Galralor"));
 }
