@@ -7,9 +7,6 @@ public readonly partial struct Channel
     public bool Equals(Channel other) => string.Equals(Name, other.Name, StringComparison.Ordinal);
     public override bool Equals(object? obj) => obj is Channel other && Equals(other);
     public override int GetHashCode() => Name is null ? 0 : StringComparer.Ordinal.GetHashCode(Name);
-    public override string ToString() => Name;
-    public static bool operator ==(Channel left, Channel right) => left.Equals(right);
-    public static bool operator !=(Channel left, Channel right) => !left.Equals(right);
 }
 
 /// <summary>
@@ -72,7 +69,6 @@ public sealed partial class PackageVersion
     public bool Equals(PackageVersion? other) => CompareTo(other) == 0;
     public override bool Equals(object? obj) => obj is PackageVersion other && Equals(other);
     public override int GetHashCode() => HashCode.Combine(Major, Minor, Patch, string.Join('.', PreRelease));
-    public override string ToString() => Raw;
 
     /// <summary>
     /// Numeric identifiers compare as numbers and sort below alphanumeric ones, which compare in
@@ -94,6 +90,4 @@ public sealed partial class PackageVersion
 public readonly partial record struct ReleaseSeq
 {
     public int CompareTo(ReleaseSeq other) => Value.CompareTo(other.Value);
-    public static bool operator <(ReleaseSeq left, ReleaseSeq right) => left.Value < right.Value;
-    public static bool operator >(ReleaseSeq left, ReleaseSeq right) => left.Value > right.Value;
 }
