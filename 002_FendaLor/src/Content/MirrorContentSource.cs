@@ -19,7 +19,6 @@ public enum ContentPolicy
 /// </summary>
 public static class GalralorMirrorLayout
 {
-    public const string ConfigFile = "config.json";
     public const string ReleaseFile = "v1/releases/latest.json";
     public const string BootstrapperFile = "v1/bootstrapper/latest.json";
 

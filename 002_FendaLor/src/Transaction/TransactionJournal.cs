@@ -20,10 +20,10 @@ public sealed class TxnOp
     public string? StagedPath { get => _stagedPath; set => _stagedPath = value; }
     public string? BackupPath { get => _backupPath; set => _backupPath = value; }
     /// <summary>
-    /// Hashes are write-only here, so they are only set and then serialized into the journal.
+    /// Hashes are set by the updater and serialized into the journal with the op.
     /// </summary>
-    public string? OldHash { set => _oldHash = value; }
-    public string? NewHash { set => _newHash = value; }
+    public string? OldHash { get => _oldHash; set => _oldHash = value; }
+    public string? NewHash { get => _newHash; set => _newHash = value; }
 }
 
 /// <summary>
@@ -39,12 +39,12 @@ public sealed class TransactionJournal
     private List<TxnOp> _operations = [];
     private FendaLor.Manifests.LocalInstallState _newState = new();
 
-    public string Id { set => _id = value; }
-    public TxnStatus Status { set => _status = value; }
-    public long TargetReleaseSeq { set => _targetReleaseSeq = value; }
-    public string TargetReleaseId { set => _targetReleaseId = value; }
+    public string Id { get => _id; set => _id = value; }
+    public TxnStatus Status { get => _status; set => _status = value; }
+    public long TargetReleaseSeq { get => _targetReleaseSeq; set => _targetReleaseSeq = value; }
+    public string TargetReleaseId { get => _targetReleaseId; set => _targetReleaseId = value; }
     public List<TxnOp> Operations { get => _operations; set => _operations = value; }
-    public FendaLor.Manifests.LocalInstallState NewState { set => _newState = value; }
+    public FendaLor.Manifests.LocalInstallState NewState { get => _newState; set => _newState = value; }
 }
 
 public static class Journals

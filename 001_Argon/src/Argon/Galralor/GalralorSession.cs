@@ -10,7 +10,7 @@ public static class GalralorSession
     private static GalralorBootstrapper? _current;
 
     /// <summary>
-    /// Setter only; GalralorSettings reads the session paths through this property.
+    /// The running install session; GalralorSettings reads the session paths through this property.
     /// </summary>
     public static GalralorBootstrapper? Current {
         get => _current;
