@@ -3,8 +3,7 @@ using System.Text.Json.Serialization;
 namespace FendaLor.Manifests;
 
 /// <summary>
-/// Project settings read from JSON; the properties are set-only and the defaults hold when a key is
-/// absent.
+/// Project settings read from JSON; the defaults hold when a key is absent.
 /// </summary>
 public sealed class GalralorProjectConfig
 {
@@ -28,27 +27,27 @@ public sealed class GalralorProjectConfig
     private string _workerUrl = "";
 
     [JsonPropertyName("appName")]
-    public string AppName { set => _appName = value; }
+    public string AppName { get => _appName; set => _appName = value; }
     [JsonPropertyName("bootstrapperFileName")]
-    public string BootstrapperFileName { set => _bootstrapperFileName = value; }
+    public string BootstrapperFileName { get => _bootstrapperFileName; set => _bootstrapperFileName = value; }
     [JsonPropertyName("defaultChannel")]
-    public string DefaultChannel { set => _defaultChannel = value; }
+    public string DefaultChannel { get => _defaultChannel; set => _defaultChannel = value; }
     [JsonPropertyName("channels")]
-    public List<string> Channels { set => _channels = value; }
+    public List<string> Channels { get => _channels; set => _channels = value; }
     [JsonPropertyName("seedHosts")]
-    public List<string> SeedHosts { set => _seedHosts = value; }
+    public List<string> SeedHosts { get => _seedHosts; set => _seedHosts = value; }
     [JsonPropertyName("scheme")]
-    public string Scheme { set => _scheme = value; }
+    public string Scheme { get => _scheme; set => _scheme = value; }
     [JsonPropertyName("minBootstrapper")]
-    public string MinBootstrapper { set => _minBootstrapper = value; }
+    public string MinBootstrapper { get => _minBootstrapper; set => _minBootstrapper = value; }
     [JsonPropertyName("keyId")]
-    public string KeyId { set => _keyId = value; }
+    public string KeyId { get => _keyId; set => _keyId = value; }
     [JsonPropertyName("publicKey")]
-    public string PublicKey { set => _publicKey = value; }
+    public string PublicKey { get => _publicKey; set => _publicKey = value; }
     [JsonPropertyName("mirrors")]
-    public List<MirrorEntry> Mirrors { set => _mirrors = value; }
+    public List<MirrorEntry> Mirrors { get => _mirrors; set => _mirrors = value; }
     [JsonPropertyName("launch")]
-    public LaunchSpec Launch { set => _launch = value; }
+    public LaunchSpec Launch { get => _launch; set => _launch = value; }
     [JsonPropertyName("workerUrl")]
-    public string WorkerUrl { set => _workerUrl = value; }
+    public string WorkerUrl { get => _workerUrl; set => _workerUrl = value; }
 }
