@@ -52,5 +52,5 @@ public partial class ArgonSetupPage : ContentPage
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void TapGestureRecognizer_OnTapped(object? sender, TappedEventArgs e) => AppProg.Exit();
+    private void OnCloseTapped(object? sender, TappedEventArgs e) => AppProg.Exit();
 }

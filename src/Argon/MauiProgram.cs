@@ -29,7 +29,6 @@ namespace Argon
             new Thread(() =>
             {
                 TelemetryState.BeginTelemetry();
-                return;
             }).Start();
 
             var builder = MauiApp.CreateBuilder();

@@ -2,6 +2,7 @@ using FendaLor.Content;
 using FendaLor.Crypto;
 using FendaLor.Fs;
 using FendaLor.Manifests;
+using FendaLor.Publishing;
 using Serilog;
 
 namespace FendaLor.Engine;
@@ -52,7 +53,7 @@ public sealed class GalralorClient
 
         // Stage 0: signed config establishes trust parameters.
         var config = ManifestLoader.ConfigManifest(await content.GetMetadataBytesAsync(
-            "config.json", ct).ConfigureAwait(false));
+            CdnKeys.Config, ct).ConfigureAwait(false));
 
         // Stage 1: current release
         var release = ManifestLoader.ReleaseManifest(await content.GetMetadataBytesAsync(
